@@ -1,0 +1,63 @@
+using System;
+
+namespace APItablet.Models;
+
+/// <summary>
+/// One tablet reading per row in mov_ox_tablet. Date and Time stay the strings the tablet sent, so
+/// sorting or comparing them is textual, not chronological.
+/// </summary>
+public class MovOxTablet
+{
+    public int Id { get; set; }
+
+    public string? Patente { get; set; }
+
+    public int? Rb { get; set; }
+
+    public int? Ra { get; set; }
+
+    public string? Date { get; set; }
+
+    public string? Time { get; set; }
+
+    public double? O1 { get; set; }
+
+    public double? O2 { get; set; }
+
+    public double? O3 { get; set; }
+
+    public double? O4 { get; set; }
+
+    public double? O5 { get; set; }
+
+    public double? O6 { get; set; }
+
+    public double? O7 { get; set; }
+
+    public double? O8 { get; set; }
+
+    public double? O9 { get; set; }
+
+    public double? O10 { get; set; }
+
+    public double? Temp { get; set; }
+
+    public string? Fact { get; set; }
+
+    public string? Facum { get; set; }
+
+    /// <summary>
+    /// Keeps the offset, so the same instant written from different time zones compares equal.
+    /// </summary>
+    public DateTimeOffset? FecAdd { get; set; }
+
+    public double? LatTablet { get; set; }
+
+    public double? LonTablet { get; set; }
+
+    public double? LatCelular { get; set; }
+
+    public double? LonCelular { get; set; }
+
+    public int? EstAlerta { get; set; }
+}
