@@ -54,9 +54,8 @@ app.UseRouting();
 
 app.MapControllers();
 
-app.Urls.Add("http://localhost:5000");
 app.Urls.Add("http://0.0.0.0:5000");
 app.Urls.Add("http://0.0.0.0:5001");
-app.Urls.Add("http://203.0.113.10");
+app.Urls.Add(builder.Configuration["UrlAdicional"]!);
 
 app.Run();
