@@ -74,7 +74,6 @@ namespace SqlServerStub
                         0x10 => Login(),
                         0x01 => Ejecutar(db, () => (Encoding.Unicode.GetString(datos[SaltarEncabezados(datos)..]), new())),
                         0x03 => Ejecutar(db, () => LeerRpc(datos)),
-                        0x06 => Done(0x0020, 0),
                         _ => Error($"Tipo de mensaje TDS 0x{tipo:X2} no soportado"),
                     };
                     await EnviarAsync(red, respuesta);
@@ -102,7 +101,7 @@ namespace SqlServerStub
         private static async Task EnviarAsync(Stream red, byte[] respuesta)
         {
             byte numero = 1;
-            for (int desde = 0; desde < respuesta.Length || desde == 0; desde += TamanoPaquete - 8)
+            for (int desde = 0; ; desde += TamanoPaquete - 8)
             {
                 int largo = Math.Min(TamanoPaquete - 8, respuesta.Length - desde);
                 bool ultimo = desde + largo >= respuesta.Length;
@@ -346,13 +345,6 @@ namespace SqlServerStub
             w.Write((byte)0);
             w.Write(1);
             EscribirDone(w, 0x0002, 0);
-            return salida.ToArray();
-        }
-
-        private static byte[] Done(ushort estado, long filas)
-        {
-            var (salida, w) = Escritor();
-            EscribirDone(w, estado, filas);
             return salida.ToArray();
         }
 
