@@ -35,7 +35,10 @@ public class SchoolContext : DbContext
     public virtual DbSet<Sinecam2> Sinecam2 { get; set; }
 
     protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
-        => optionsBuilder.UseSqlServer("Server=db-server.example;Database=SCHOOL;Integrated Security=True;TrustServerCertificate=True");
+    {
+        if (!optionsBuilder.IsConfigured)
+            optionsBuilder.UseSqlServer("Server=db-server.example;Database=SCHOOL;Integrated Security=True;TrustServerCertificate=True");
+    }
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
