@@ -46,7 +46,7 @@ namespace APItablet.Controllers
                 Temp = datosDTO.Temp,
                 Fact = datosDTO.Fact,
                 Facum = datosDTO.Facum,
-                FecAdd = datosDTO.FecAdd
+                FecAdd = datosDTO.FecAdd == default ? DateTime.Now : datosDTO.FecAdd
             };
 
             var movOxdt = new MovOxTablet

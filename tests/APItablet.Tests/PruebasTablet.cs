@@ -38,7 +38,7 @@ namespace APItablet.Tests
             cliente.DefaultRequestHeaders.Add("Origin", "http://tablet.example");
             var antes = DateTime.Now.AddSeconds(-1);
 
-            foreach (var lectura in new[] { Lectura("AB123", 1), Lectura("AB123", 2), Lectura("ZZ999", 3) })
+            foreach (var lectura in new[] { Lectura("AB123", 1), Lectura("AB123", 2), Lectura("ZZ999", 3), new DatosDTO { Patente = "SF000", O1 = 4 } })
             {
                 var respuesta = await cliente.PostAsJsonAsync("/apiTablet/Tablet/DatosTablet", lectura);
                 Assert.Equal(HttpStatusCode.OK, respuesta.StatusCode);
@@ -49,14 +49,15 @@ namespace APItablet.Tests
             using var alcance = fabrica.Services.CreateScope();
             var db = alcance.ServiceProvider.GetRequiredService<IdFleetDbContext>();
             var movimientos = await db.MovOxTablet.OrderBy(m => m.Id).ToListAsync();
-            Assert.Equal(new[] { "AB123", "AB123", "ZZ999" }, movimientos.Select(m => m.Patente));
-            Assert.Equal(new double?[] { 1, 2, 3 }, movimientos.Select(m => m.O1));
+            Assert.Equal(new[] { "AB123", "AB123", "ZZ999", "SF000" }, movimientos.Select(m => m.Patente));
+            Assert.Equal(new double?[] { 1, 2, 3, 4 }, movimientos.Select(m => m.O1));
             Assert.Equal(new DateTimeOffset(2026, 12, 13, 10, 0, 0, TimeSpan.Zero), movimientos[0].FecAdd);
             Assert.Equal(("F1", "A1", 36.5, "10:00"), (movimientos[0].Fact, movimientos[0].Facum, movimientos[0].Temp, movimientos[0].Time));
             var resumenes = await db.MovResumenTablet.OrderBy(m => m.Id).ToListAsync();
-            Assert.Equal(new[] { "AB123", "ZZ999" }, resumenes.Select(m => m.Patente));
+            Assert.Equal(new[] { "AB123", "ZZ999", "SF000" }, resumenes.Select(m => m.Patente));
             Assert.Equal(("F2", 2.0), (resumenes[0].Fact, resumenes[0].O1));
             Assert.InRange(resumenes[0].FecAdd!.Value, antes, DateTime.Now.AddSeconds(1));
+            Assert.InRange(resumenes[2].FecAdd!.Value, antes, DateTime.Now.AddSeconds(1));
             servidor.Detener();
         }
 
