@@ -21,9 +21,9 @@ var misReglasCors = "ReglasCors";
 builder.Services.AddCors(options =>
             {
                 options.AddPolicy(name: misReglasCors,
-                    @as =>
+                    policy =>
                     {
-                        @as.AllowAnyOrigin()
+                        policy.AllowAnyOrigin()
                         .AllowAnyHeader()
                         .AllowAnyMethod();
                     });
