@@ -26,7 +26,7 @@ public class IdFleetDbContext : DbContext
         // Only applies when no provider was set, such as when the parameterless constructor is
         // used. Options from dependency injection take precedence.
         if (!optionsBuilder.IsConfigured)
-            optionsBuilder.UseSqlServer($"Server=db-host.example;Database=IdFleetDB;Integrated Security=True;TrustServerCertificate=True");
+            optionsBuilder.UseSqlServer("Server=db-host.example;Database=IdFleetDB;Integrated Security=True;TrustServerCertificate=True");
     }
 
     protected override void OnModelCreating(ModelBuilder modelBuilder)
